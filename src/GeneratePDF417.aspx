@@ -1,0 +1,1 @@
+<%@ Page language="c#" AutoEventWireup="false" Codebehind="GeneratePDF417.aspx.cs" Inherits="ASPPDF417Generator.GeneratePDF417" %>
