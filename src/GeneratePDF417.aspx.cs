@@ -37,8 +37,8 @@ namespace ASPPDF417Generator
 
 			/*
 			 * PDF417 size parameters 
-			 * w width in pixels
-			 * h height in pixels
+			 * w width in pixels, at most 4000
+			 * h height in pixels, at most 4000
 			 */
 			if(Request.Params.Get("w")!= null && Request.Params.Get("w")!="")
 			{
@@ -48,6 +48,9 @@ namespace ASPPDF417Generator
 			{
 				H = Convert.ToInt32(Request.Params.Get("h"));
 			}
+			// a larger image would tie up the server while it is drawn
+			if(W > 4000 || H > 4000)
+				throw new ApplicationException("Image too large");
 			       
 			/*
 			 * PDF417 Parameters 

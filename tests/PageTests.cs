@@ -130,6 +130,7 @@ public class PageTests
 	[Theory]
 	[InlineData("ecl=8&col=1&row=5&data=1")]
 	[InlineData("w=20&h=10")]
+	[InlineData("w=4001")]
 	[InlineData("cmode=0&data=%01")]
 	[InlineData("cmode=2&data=abc")]
 	public void BarcodeThatCannotBeMadeAnswers500(string query)
